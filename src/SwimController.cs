@@ -172,6 +172,7 @@ public class SwimController : MonoBehaviour
         // if the request answers in time.
         this.getRunner(0);
 
+        Advertisement.Initialize(this.gameId, this.enableTestMode);
         while (!Advertisement.isInitialized || !Advertisement.IsReady())
         {
             yield return new WaitForSeconds(0.5f);
