@@ -52,8 +52,6 @@ public sealed class Play : IDisposable
 
     public string text(string name) => this.obj(name).GetComponent<Text>().text;
 
-    public Human rival => Engine.objects.Where(o => o.tag == "Enemy").Select(o => o.GetComponent<Human>()).FirstOrDefault();
-
     // waits for the next rival to end (20 s at most), jumping when it slides in on the ground
     public void clearRival()
     {

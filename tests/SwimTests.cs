@@ -76,9 +76,8 @@ public class SwimTests
     public void rivalIsTheNextPlayerAboveAndAttacks()
     {
         using var play = withOwnRecord();
-        play.run("wait 10.1");
-        Assert.Equal("alice", play.rival.nameText.text);
-        Assert.Equal("4th", play.rival.rankText.text);
+        string shown = play.run("wait 10.1");
+        Assert.Contains("nameText: alice\nrankText: 4th", shown);
         Assert.Contains("sound: attack", play.run("wait 8"));
     }
 
@@ -88,9 +87,7 @@ public class SwimTests
     public void rivalWithoutRecordAbove(string ncmb, string name, string rank)
     {
         using var play = Play.swim(ncmb);
-        play.run("wait 10");
-        Assert.Equal(name, play.rival.nameText.text);
-        Assert.Equal(rank, play.rival.rankText.text);
+        Assert.Contains("nameText: " + name + "\nrankText: " + rank, play.run("wait 10"));
     }
 
     [Fact]
@@ -115,10 +112,23 @@ public class SwimTests
     }
 
     [Fact]
-    public void rankCountsOnlyHigherBests()
+    public void resultComesInItsTimesAndRankCountsOnlyHigherBests()
     {
         using var play = Play.swim("{\"ranking\": [{\"name\": \"tie\", \"score\": 5000}, {\"name\": \"carol\", \"score\": 9000}]}", 5000);
-        play.run("wait 25");
+        Transform panel = play.obj("resultPanel").transform;
+        while (!play.printed.Contains("sound: damage"))
+        {
+            Engine.frame(1.0f / 60);
+        }
+        play.run("wait 1.4");
+        Assert.Equal(0f, panel.localScale.x);
+        play.run("wait 0.7");
+        Assert.Equal(1f, panel.localScale.x);
+        play.run("wait 0.4");
+        // the counters roll until 2.6 s
+        Assert.NotEqual("000002", play.text("resultRankText"));
+        Assert.NotEqual("000003", play.text("resultAllText"));
+        play.run("wait 0.2");
         Assert.Equal("000002", play.text("resultRankText"));
         Assert.Equal("000003", play.text("resultAllText"));
         Assert.Equal("HI SCORE 000005.000m", play.text("resultHiScoreText"));
@@ -151,9 +161,7 @@ public class SwimTests
         play.clearRival();
         Assert.Equal("x9", play.text("numText"));
         Assert.NotNull(play.obj("follower"));
-        play.run("wait 2.5");
-        Assert.Equal("eve", play.rival.nameText.text);
-        Assert.Equal("2nd", play.rival.rankText.text);
+        Assert.Contains("nameText: eve\nrankText: 2nd", play.run("wait 2.5"));
 
         for (int i = 2; i <= 10; i++)
         {
