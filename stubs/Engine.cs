@@ -30,7 +30,7 @@ namespace UnityEngine
         }
 
         // the old scene's objects, tweens and coroutines go; the new one is built
-        public static void load(string name)
+        internal static void load(string name)
         {
             objects.ForEach(obj => obj.destroyed = true);
             objects.Clear();

@@ -6,7 +6,7 @@ namespace UnityEngine
         public float x;
         public float y;
 
-        public static Vector2 up = new Vector2(0, 1);
+        public static Vector2 up => new Vector2(0, 1);
 
         public Vector2(float x, float y)
         {
@@ -39,7 +39,7 @@ namespace UnityEngine
 
     public struct Quaternion
     {
-        public static Quaternion identity = new Quaternion();
+        public static Quaternion identity => new Quaternion();
     }
 
     public struct Color
