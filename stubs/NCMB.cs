@@ -85,11 +85,11 @@ namespace NCMB
             NCMBException error = NCMBStore.use(store =>
             {
                 JsonArray list = NCMBStore.records(store, this.className);
-                JsonNode old = list.FirstOrDefault(record => record["objectId"]?.ToString() == this.ObjectId);
-                string id = old == null || this.ObjectId == null ? Guid.NewGuid().ToString("N") : this.ObjectId;
+                JsonNode old = this.ObjectId == null ? null : list.FirstOrDefault(record => record["objectId"]?.ToString() == this.ObjectId);
+                string id = old == null ? Guid.NewGuid().ToString("N") : this.ObjectId;
                 var record = (JsonObject)this.fields.DeepClone();
                 record["objectId"] = id;
-                if (old != null && this.ObjectId != null)
+                if (old != null)
                 {
                     list[list.IndexOf(old)] = record;
                 }
