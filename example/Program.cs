@@ -188,7 +188,9 @@ public static class Program
         rival.rankText = text("rankText", rival.gameObject);
         swim.humanObject = Engine.prefab(rival.gameObject);
 
-        swim.humanNoEnemyObject = Engine.prefab(make("follower"));
+        Human follower = make("follower").AddComponent<Human>();
+        follower.sprite = sprite(follower);
+        swim.humanNoEnemyObject = Engine.prefab(follower.gameObject);
         swim.dashSalmonFish = Engine.prefab(make("salmon"));
     }
 }

@@ -52,8 +52,9 @@ public class Human : MonoBehaviour
         }
         else
         {
-            // Every rank from 4 upward gets the "th" suffix.
-            rankText.text = rank + "th";
+            // From 4 upward the last digit picks the suffix (21st, 22nd, 23rd), but 11 to 13 take "th".
+            int lastDigit = (rank % 100 >= 11 && rank % 100 <= 13) ? 0 : rank % 10;
+            rankText.text = rank + (lastDigit == 1 ? "st" : lastDigit == 2 ? "nd" : lastDigit == 3 ? "rd" : "th");
         }
 
     }

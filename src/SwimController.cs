@@ -168,8 +168,8 @@ public class SwimController : MonoBehaviour
         seJump = audioSource[3];
         seAttack = audioSource[4];
 
-        // The first rival is fetched now, so tmpHuman is filled before the first 10 second spawn
-        // if the request answers in time.
+        // The first rival is fetched now. If the request has not answered by the first 10 second
+        // spawn, the spawn waits for it.
         this.getRunner(0);
 
         Advertisement.Initialize(this.gameId, this.enableTestMode);
@@ -211,7 +211,7 @@ public class SwimController : MonoBehaviour
             this.addScore((int)(this.addMeter * (float)Time.deltaTime * 100.0f));
         }
 
-        if (this.cntTimerHuman.isTimeout())
+        if (this.cntTimerHuman.isTimeout() && this.tmpHuman != null)
         {
             this.cntTimerHuman.reset();
 
@@ -305,7 +305,7 @@ public class SwimController : MonoBehaviour
                 {
                     GameObject humanNoEnemy = Instantiate(humanNoEnemyObject, new Vector3(-10.0f, -1.3f, 0.0f), Quaternion.identity);
 
-                    Human humanComp2 = human.GetComponent<Human>();
+                    Human humanComp2 = humanNoEnemy.GetComponent<Human>();
                     humanComp2.sprite.GetComponent<Animator>().speed = 1.0f + speed;
 
                     Sequence seq2 = DOTween.Sequence();
