@@ -52,7 +52,7 @@ public class LimitUtils
     public string int2Zero(int d)
     {
         // This pads to at least two digits, so 5 becomes "05".
-        return string.Format("{0:00}", (object)d);
+        return string.Format("{0:00}", d);
     }
 
     /// <summary>

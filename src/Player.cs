@@ -38,7 +38,7 @@ public class Player : MonoBehaviour
 
         // The particle is parented so it follows the player. It is destroyed 0.5 s later.
         GameObject particle = Instantiate(dashParticle, transform.position, Quaternion.identity);
-        particle.gameObject.transform.parent = gameObject.transform;
+        particle.transform.parent = transform;
 
         Sequence seq = DOTween.Sequence();
         seq.AppendInterval(0.5f);

@@ -208,7 +208,7 @@ public class SwimController : MonoBehaviour
             // The distance added scales with the frame time of the tick frame, not with the 0.05 s
             // interval. Example: addMeter 1 at 60 fps gives (int)(1 * 0.0167 * 100) = 1, so 1 is
             // added per tick.
-            this.addScore((int)(this.addMeter * (float)Time.deltaTime * 100.0f));
+            this.addScore((int)(this.addMeter * Time.deltaTime * 100.0f));
         }
 
         if (this.cntTimerHuman.isTimeout() && this.tmpHuman != null)
