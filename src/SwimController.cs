@@ -889,11 +889,11 @@ public class SwimController : MonoBehaviour
         //日本語の場合
         if (lang == "Japanese")
         {
-            text += this.getScoreM(this.score) + " \n#くまランナー";
+            text += this.getScoreM(this.score) + " \n#" + HASH_TAG_JP;
         }
         else
         {
-            text += string.Empty + this.getScoreM(this.score) + " \n#RunJumpBear";
+            text += this.getScoreM(this.score) + " \n#" + HASH_TAG_EN;
         }
 
         this.share(text);
@@ -902,7 +902,7 @@ public class SwimController : MonoBehaviour
     private void share(string msg)
     {
         var path = Application.persistentDataPath + "/" + IMG_FILENAME;
-        SocialConnector.SocialConnector.Share(msg + " \nAndroid-> https://share.example/app", string.Empty, path);
+        SocialConnector.SocialConnector.Share(msg + " \nAndroid-> " + APP_URL, string.Empty, path);
     }
 
     public void goApp(string url)
