@@ -238,9 +238,9 @@ public class SwimController : MonoBehaviour
             seq.Append(humanComp.nameText.transform.DOScale(new Vector3(1.0f, 1.0f, 1.0f), 0.05f).SetEase(Ease.Linear));
 
             Vector3 targetHumanPos = new Vector3(0.0f, 0.0f, 0.0f);
-            var f = UnityEngine.Random.Range(1.0f, 2.0f);
+            var holdDuration = UnityEngine.Random.Range(1.0f, 2.0f);
 
-            seq.Append(human.transform.DOMove(targetHumanPos, f).SetRelative());
+            seq.Append(human.transform.DOMove(targetHumanPos, holdDuration).SetRelative());
 
             // ここから戦闘演出
 
@@ -444,8 +444,7 @@ public class SwimController : MonoBehaviour
                             }
                             else
                             {
-                                int rank = count;
-                                this.tmpHuman = new HumanInfo(obj["name"].ToString(), rank);
+                                this.tmpHuman = new HumanInfo(obj["name"].ToString(), count);
                             }
                         });
                     }
@@ -588,7 +587,7 @@ public class SwimController : MonoBehaviour
                         // 4 higher gives rank 5, and ties share a rank.
                         var rank = count + 1;
 
-                        // trotal
+                        // total
                         NCMBQuery<NCMBObject> queryAllCount = new NCMBQuery<NCMBObject>("ranking");
                         queryAllCount.CountAsync((allCount, eAllCount) =>
                         {
@@ -830,8 +829,7 @@ public class SwimController : MonoBehaviour
     // エラーの場合は0を返す
     int loadHiScore()
     {
-        int hiscore = PlayerPrefs.GetInt(KEY_RUN_HISCORE, 0);
-        return hiscore;
+        return PlayerPrefs.GetInt(KEY_RUN_HISCORE, 0);
     }
 
     void saveHiScore(int hiscore)
@@ -841,8 +839,7 @@ public class SwimController : MonoBehaviour
 
     string loadRankingId()
     {
-        string rankingId = PlayerPrefs.GetString(KEY_RUN_ID, string.Empty);
-        return rankingId;
+        return PlayerPrefs.GetString(KEY_RUN_ID, string.Empty);
     }
 
     void saveRankingId(string id)
@@ -852,8 +849,7 @@ public class SwimController : MonoBehaviour
 
     string loadRankingName()
     {
-        string name = PlayerPrefs.GetString(KEY_RUN_NAME, string.Empty);
-        return name;
+        return PlayerPrefs.GetString(KEY_RUN_NAME, string.Empty);
     }
 
     void saveRankingName(string name)
@@ -863,8 +859,7 @@ public class SwimController : MonoBehaviour
 
     int loadPlayCnt()
     {
-        int cnt = PlayerPrefs.GetInt(KEY_RUN_PLAYCNT, 0);
-        return cnt;
+        return PlayerPrefs.GetInt(KEY_RUN_PLAYCNT, 0);
     }
 
     void savePlayCnt()
